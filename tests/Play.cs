@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Card = GameState.Card;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Each test starts the scene that example/ builds, on a fresh data folder, and reads what it printed.</summary>
+public abstract class Play {
+    protected readonly StringWriter screen = new StringWriter(), log = new StringWriter();
+
+    protected Play() {
+        Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+        System.Console.SetOut(screen);
+        System.Console.SetError(log);
+    }
+
+    /// <summary>A start after the first run's tutorial, unless the first run is asked for.</summary>
+    protected static Scene Start(bool firstRun = false) {
+        if (!firstRun) PlayerPrefs.SetInt("FirstRun", 0);
+        return new Scene();
+    }
+
+    /// <summary>Lays the card on top of a pile; the game slides it there.</summary>
+    protected static void Move(Scene scene, Card card, List<Card> to) {
+        var state = scene.ui.state;
+        new[] { state.pack, state.workingPile, state.beehive }.Concat(state.garden).First(p => p.Contains(card)).Remove(card);
+        to.Add(card);
+        scene.Settle();
+    }
+
+    /// <summary>A pack card whose value no flower holds, so that it has no flower to go to.</summary>
+    protected static Card Loner(GameState state) =>
+        state.pack.First(c => state.garden.All(f => f.All(g => g.value != c.value)));
+}
