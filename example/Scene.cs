@@ -194,7 +194,7 @@ public class Scene {
 
     public string Screen() {
         var lines = views.Where(v => v.view.activeInHierarchy)
-            .Select(v => v.view.name + ": " + string.Join(" ", v.parts.Where(p => p.gameObject.activeInHierarchy).Select(Show)))
+            .Select(v => v.view.name + ": " + string.Join(" ", v.parts.Where(p => p.gameObject.activeInHierarchy).Select(Show).Where(s => !string.IsNullOrEmpty(s))))
             .ToList();
         var state = ui.state;
         lines.Insert(2, Pile("pack", state.pack, true) + Pile("work", state.workingPile, true) + Pile("hive", state.beehive, true)

@@ -31,6 +31,14 @@ public abstract class Play {
         scene.Settle();
     }
 
+    /// <summary>Lays out every card anew, each on the pile that place gives it.</summary>
+    protected static void Arrange(Scene scene, System.Func<Card, List<Card>> place) {
+        var state = scene.ui.state;
+        foreach (var pile in new[] { state.pack, state.workingPile, state.beehive, state.discarded }.Concat(state.garden)) pile.Clear();
+        foreach (var card in state.fullDeck) place(card).Add(card);
+        scene.Settle();
+    }
+
     /// <summary>A pack card whose value no flower holds, so that it has no flower to go to.</summary>
     protected static Card Loner(GameState state) =>
         state.pack.First(c => state.garden.All(f => f.All(g => g.value != c.value)));
