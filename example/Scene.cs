@@ -64,6 +64,12 @@ public class Scene {
         var strings = new GameObject("translations").AddComponent<Translations>();
         strings.table = table;
         strings.en = Strings("en");
+        strings.de = Strings("de");
+        strings.es = Strings("es");
+        strings.fr = Strings("fr");
+        strings.it = Strings("it");
+        strings.pt = Strings("pt");
+        strings.ru = Strings("ru");
 
         var menu = View("menu");
         var hud = View("hud");

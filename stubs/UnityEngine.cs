@@ -9,7 +9,10 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
+using System.Text;
+using System.Threading.Tasks;
 using UnityEngine.Events;
 using UnityEngine.SocialPlatforms;
 
@@ -96,8 +99,8 @@ namespace UnityEngine {
         public static List<GameObject> objects = new List<GameObject>();
         static List<IEnumerator> routines = new List<IEnumerator>();
 
-        /// <summary>True while a coroutine waits for a download.</summary>
-        public static bool Waiting => routines.Any(r => r.Current is WWW www && !www.isDone);
+        /// <summary>True while a coroutine waits on a download, until it has resumed.</summary>
+        public static bool Waiting => routines.Any(r => r.Current is WWW);
 
         /// <summary>Empties the scene, for a new start in the same process.</summary>
         public static void Reset() {
@@ -360,12 +363,28 @@ namespace UnityEngine {
         public static void OpenURL(string url) { Console.WriteLine("open " + url); }
     }
 
-    /// <summary>No HTTP yet: every request fails softly, with empty text.</summary>
+    /// <summary>A real HTTP GET, through the http_proxy setting when there is one; text is the body, empty on failure.</summary>
     public class WWW {
-        public WWW(string url) { }
-        public bool isDone => true;
-        public string text => "";
-        public Texture2D texture => new Texture2D(new byte[0]);
+        readonly string url;
+        readonly Task<byte[]> download;
+
+        public WWW(string url) {
+            this.url = url;
+            download = Get(url);
+        }
+
+        static async Task<byte[]> Get(string url) {
+            try {
+                using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) }) return await client.GetByteArrayAsync(url);
+            } catch (Exception e) {
+                Debug.Log(url + ": " + e.Message);
+                return new byte[0];
+            }
+        }
+
+        public bool isDone => download.IsCompleted;
+        public string text => Encoding.UTF8.GetString(download.Result);
+        public Texture2D texture => new Texture2D(download.Result) { name = url };
     }
 
     public static class Social {

@@ -1,6 +1,9 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using UnityEngine;
 using Xunit;
 using Card = GameState.Card;
@@ -10,11 +13,27 @@ using Card = GameState.Card;
 /// <summary>Each test starts the scene that example/ builds, on a fresh data folder, and reads what it printed.</summary>
 public abstract class Play {
     protected readonly StringWriter screen = new StringWriter(), log = new StringWriter();
+    /// <summary>This test's own apps.example server on loopback: empty until the test lays files in it.</summary>
+    readonly string web = Directory.CreateTempSubdirectory().FullName;
 
     protected Play() {
         Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+        CultureInfo.CurrentCulture = new CultureInfo("en-US");
+        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + AppsExampleServer.Start(web));
         System.Console.SetOut(screen);
         System.Console.SetError(log);
+    }
+
+    protected void Serve(string file, string text) {
+        Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(web, file)));
+        File.WriteAllText(Path.Combine(web, file), text);
+    }
+
+    /// <summary>Serves stubs/apps.example's offer and icon, under this id.</summary>
+    protected void ServeApp(string id) {
+        var stub = Path.Combine(System.AppContext.BaseDirectory, "apps.example");
+        File.Copy(Path.Combine(stub, "icon.png"), Path.Combine(web, "icon.png"), true);
+        Serve("newapp.txt", string.Join("\n", File.ReadAllLines(Path.Combine(stub, "newapp.txt")).Skip(1).Prepend(id)));
     }
 
     /// <summary>A start after the first run's tutorial, unless the first run is asked for.</summary>
