@@ -76,7 +76,6 @@ namespace UnityEngine {
         public Transform transform => gameObject.transform;
         public T GetComponent<T>() where T : Component => gameObject.GetComponent<T>();
         public T[] GetComponents<T>() where T : Component => gameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>() where T : Component => gameObject.GetComponentInChildren<T>();
         internal object Copy() => MemberwiseClone();
     }
 
