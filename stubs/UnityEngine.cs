@@ -350,7 +350,7 @@ namespace UnityEngine {
 
         /// <summary>A folder in the user's local application data; settable, so that each test has a fresh one.</summary>
         public static string persistentDataPath {
-            get => dataPath ??= Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "beehive")).FullName;
+            get => dataPath ??= Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "beehive")).FullName;
             set => dataPath = value;
         }
 
