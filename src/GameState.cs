@@ -247,7 +247,7 @@ public class GameState
                 // Swaps in the loaded lists rather than the objects of this instance, so any Card
                 // references held elsewhere point to cards that are no longer in play.
                 BinaryFormatter bf = new BinaryFormatter();
-                FileStream file = File.Open(saveName, FileMode.Open);
+                using FileStream file = File.Open(saveName, FileMode.Open);
                 GameState loadedGS = (GameState)bf.Deserialize(file);
                 file.Close();
 

@@ -28,6 +28,15 @@ public class TableTests : Play {
     }
 
     [Fact]
+    public void StartOverAnUnreadableSaveDealsAGameThatIsSaved() {
+        PlayerPrefs.SetInt("FirstRun", 0);
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "save.dat"), "garbage");
+        new Scene().Command("pack");
+
+        Assert.Equal(34, new Scene().ui.state.pack.Count);
+    }
+
+    [Fact]
     public void CardToFlowerScoresByDrawAndStreakAndGivesXP() {
         var scene = Start();
         var state = scene.ui.state;
