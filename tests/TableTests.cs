@@ -29,9 +29,8 @@ public class TableTests : Play {
 
     [Fact]
     public void StartOverAnUnreadableSaveDealsAGameThatIsSaved() {
-        PlayerPrefs.SetInt("FirstRun", 0);
         File.WriteAllText(Path.Combine(Application.persistentDataPath, "save.dat"), "garbage");
-        new Scene().Command("pack");
+        Start().Command("pack");
 
         Assert.Equal(34, new Scene().ui.state.pack.Count);
     }
