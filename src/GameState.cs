@@ -60,7 +60,7 @@ public class GameState
         beehive.Clear();
         workingPile.Clear();
         discarded.Clear();
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < garden.Length; i++)
         {
             garden[i] = new List<Card>();
         }
@@ -93,7 +93,7 @@ public class GameState
         }
 
         // for each flower
-        for (int f = 0; f < 6; f++)
+        for (int f = 0; f < garden.Length; f++)
         {
             // deal a card
             Card flwrCard = pack[0];
