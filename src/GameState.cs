@@ -192,7 +192,7 @@ public class GameState
 
     public void Draw()
     {
-        // take the draw count (2 or 3) and move them from working pile to beehive
+        // take the draw count (2 or 3) and move them from the pack to the working pile
         for (int d = 0; d < drawCount; d++)
         {
             // If no more cards in pack then you can't move 3
