@@ -79,7 +79,7 @@ public class MenuTests : Play {
         var scene = Start();
         var state = scene.ui.state;
         Assert.DoesNotContain("levelup:", scene.Screen());
-        Move(scene, state.pack.First(c => c.value == state.garden[0][0].value), state.beehive);
+        Move(scene, Mate(state), state.beehive);
 
         scene.Command("hive");
         Assert.Contains("levelup: Level up! You have reached level 1 [close]", scene.Screen());

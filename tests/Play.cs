@@ -61,4 +61,8 @@ public abstract class Play {
     /// <summary>A pack card whose value no flower holds, so that it has no flower to go to.</summary>
     protected static Card Loner(GameState state) =>
         state.pack.First(c => state.garden.All(f => f.All(g => g.value != c.value)));
+
+    /// <summary>A card of flower 0's value, not flower 0's own; wherever the deal put it.</summary>
+    protected static Card Mate(GameState state) =>
+        state.fullDeck.First(c => c.value == state.garden[0][0].value && c != state.garden[0][0]);
 }

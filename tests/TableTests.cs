@@ -40,7 +40,7 @@ public class TableTests : Play {
         var scene = Start();
         var state = scene.ui.state;
         state.streak = 1;
-        Move(scene, state.pack.First(c => c.value == state.garden[0][0].value), state.beehive);
+        Move(scene, Mate(state), state.beehive);
 
         scene.Command("hive");
         Assert.Equal(2, state.garden[0].Count);
@@ -53,8 +53,8 @@ public class TableTests : Play {
     public void MoveBetweenFlowersScoresNothing() {
         var scene = Start();
         var state = scene.ui.state;
-        Move(scene, state.pack.First(c => c.value == state.garden[0][0].value), state.garden[1]);
         Move(scene, state.garden[1][0], state.pack);
+        Move(scene, Mate(state), state.garden[1]);
 
         scene.Command("f1");
         Assert.Equal(2, state.garden[0].Count);
